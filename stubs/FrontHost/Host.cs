@@ -27,9 +27,9 @@ namespace FrontHost
             this.dataFile = dataFile;
             if (File.Exists(dataFile))
             {
-                foreach (var line in File.ReadAllLines(dataFile).Where(l => l.Contains('=')))
+                foreach (var pair in File.ReadAllLines(dataFile).Select(l => l.Split(new[] { '=' }, 2)).Where(p => p.Length == 2))
                 {
-                    customData[line.Substring(0, line.IndexOf('='))] = line.Substring(line.IndexOf('=') + 1);
+                    customData[pair[0]] = pair[1];
                 }
             }
 

@@ -36,6 +36,16 @@ namespace FensaTia.Tests
 
         private static string Stored(Host host) => host.TryGetCustomData("blockSales_" + host.Id);
 
+        private static void Store(Host host, string value) => host.AddOrUpdateCustomData("blockSales_" + host.Id, value);
+
+        /// <summary>What the host prints for one "pay" command.</summary>
+        private string Pay(Host host)
+        {
+            var before = output.ToString().Length;
+            host.Command("pay");
+            return output.ToString().Substring(before);
+        }
+
         [Fact]
         public void LoadsAndStopsWithTheFeatureOnOrOff()
         {
@@ -49,7 +59,7 @@ namespace FensaTia.Tests
             Assert.DoesNotContain("deactivated", output.ToString());
 
             Settings.Default["EnableTillShiftCloser"] = false;
-            host.AddOrUpdateCustomData("blockSales_" + host.Id, "True");
+            Store(host, "True");
             using (new FensaTiaPlugin())
             {
                 host.Command("pay");
@@ -89,17 +99,14 @@ namespace FensaTia.Tests
                 Assert.Equal("True", Stored(host));
                 Assert.Contains("[Warning message from HM plugin] Day closed", output.ToString());
 
-                host.Command("pay");
-                Assert.Contains("[Scheduled End-of Day] Day closed (Okay / Skip)", output.ToString());
-                Assert.EndsWith("Payment cancelled." + Environment.NewLine, output.ToString());
-                host.Command("pay");
-                Assert.EndsWith("Payment screen opens." + Environment.NewLine, output.ToString());
+                var okay = Pay(host);
+                Assert.Contains("[Scheduled End-of Day] Day closed (Okay / Skip)", okay);
+                Assert.EndsWith("Payment cancelled." + Environment.NewLine, okay);
+                Assert.EndsWith("Payment screen opens." + Environment.NewLine, Pay(host));
 
                 host.Command("close");
                 Assert.Equal("False", Stored(host));
-                var before = output.ToString().Length;
-                host.Command("pay");
-                Assert.Equal("Payment screen opens." + Environment.NewLine, output.ToString().Substring(before));
+                Assert.Equal("Payment screen opens." + Environment.NewLine, Pay(host));
             }
         }
 
@@ -116,15 +123,12 @@ namespace FensaTia.Tests
             File.WriteAllText(dataFile, "");
             if (stored != null)
             {
-                var before = Start();
-                before.AddOrUpdateCustomData("blockSales_" + before.Id, stored);
+                Store(Start(), stored);
             }
             var host = Start("Okay\n");
             using (new FensaTiaPlugin())
             {
-                var before = output.ToString().Length;
-                host.Command("pay");
-                return output.ToString().Substring(before);
+                return Pay(host);
             }
         }
     }

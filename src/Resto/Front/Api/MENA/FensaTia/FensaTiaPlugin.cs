@@ -80,6 +80,11 @@ namespace Resto.Front.Api.MENA.FensaTia
         private bool blockSales;
 
         /// <summary>
+        /// The clock minute of the last check, "H:mm"
+        /// </summary>
+        private string lastCheckedTime;
+
+        /// <summary>
         /// <see cref="CompositeDisposable"/>
         /// </summary>
         private readonly CompositeDisposable subscriptions = new CompositeDisposable();
@@ -126,9 +131,9 @@ namespace Resto.Front.Api.MENA.FensaTia
                 }
             }));
 
-            // The first check runs at once, then once every 60 seconds. Each check compares the
-            // clock only to the minute.
-            timer = new Timer(TillShiftCloserTimerCallbackMethod, null, TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(60));
+            // The first check runs at once, then every 30 seconds, so a late tick skips no minute.
+            // Each check compares the clock only to the minute, and a minute is checked once.
+            timer = new Timer(TillShiftCloserTimerCallbackMethod, null, TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(30));
 
             PluginContext.Log.Info("Initializing TillShiftCloser class has been done successfully");
         }
@@ -200,7 +205,7 @@ namespace Resto.Front.Api.MENA.FensaTia
         }
 
         /// <summary>
-        /// It has start in constructor of class and run on timer every minute. 
+        /// It has start in constructor of class and run on timer twice a minute. 
         /// Check coincidences for time.
         /// </summary>
         /// <param name="state"></param>
@@ -209,6 +214,11 @@ namespace Resto.Front.Api.MENA.FensaTia
             // This format matches the normalized config values. At 09:05 it gives "9:05", the same
             // string that "09:05" in the config becomes.
             string currentTime = DateTime.Now.ToString("H:mm");
+            if (currentTime == lastCheckedTime)
+            {
+                return;
+            }
+            lastCheckedTime = currentTime;
 
             // Checking each time from config file
             foreach (string time in times)

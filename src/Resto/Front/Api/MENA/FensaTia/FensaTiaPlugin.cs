@@ -29,7 +29,7 @@ namespace Resto.Front.Api.MENA.FensaTia
             PluginContext.Log.Info("Initializing TalrodexMENA.HM Plugin");
 
             // This default configuration set in the app.config file
-            if (Resto.Front.Api.MENA.FensaTia.Properties.Settings.Default.EnableTillShiftCloser)
+            if (Settings.Default.EnableTillShiftCloser)
             {
                 subscriptions.Push(new TillShiftCloser());
             }
@@ -145,7 +145,7 @@ namespace Resto.Front.Api.MENA.FensaTia
         {
             PluginContext.Log.Info("Start parsing till shift closing times from the config file.");
 
-            foreach (var time in Resto.Front.Api.MENA.FensaTia.Properties.Settings.Default.TillShiftClosingTime)
+            foreach (var time in Settings.Default.TillShiftClosingTime)
             {
                 if (!IsValidTimeFormat(time))
                 {
@@ -184,7 +184,7 @@ namespace Resto.Front.Api.MENA.FensaTia
         {
             // This accepts one- or two-digit hours and minutes after a colon. Values that fail are
             // skipped by the caller.
-            return TimeSpan.TryParseExact(time, @"h\:mm", null, out TimeSpan timeSpan);
+            return TimeSpan.TryParseExact(time, @"h\:mm", null, out _);
         }
 
         /// <summary>
@@ -261,7 +261,7 @@ namespace Resto.Front.Api.MENA.FensaTia
         {
             // Only the exact text "True" (what bool.ToString writes) restores the mark. A missing
             // or other value leaves sales unblocked.
-            blockSales = GetCustomDataByPosId("blockSales") == "True" ? true : false;
+            blockSales = GetCustomDataByPosId("blockSales") == "True";
 
             PluginContext.Log.Info(string.Format("Got initial \"Till shift block sales\" state as {0}", blockSales));
         }
